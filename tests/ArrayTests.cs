@@ -1,0 +1,26 @@
+using System;
+using Xunit;
+
+namespace Sybase.PowerBuilder.Debugger.SymbolMapping.Tests
+{
+    public class ArrayTests
+    {
+        private ISymbolConverter conv = new SymbolConverter();
+
+        [Fact]
+        public void IndexerArgTypesFollowRank()
+        {
+            Assert.Equal(new[] { typeof(Int32), typeof(Int32) }, conv.GetArrayIndexerArgTypes(null, 2));
+            Assert.Equal(new[] { typeof(Int32[]) }, conv.GetArrayIndexerArgTypes(null, 4));
+            Assert.Null(conv.GetArrayIndexerArgTypes(null, 0));
+        }
+
+        [Fact]
+        public void SubscriptsVaryFirstDimensionFastest()
+        {
+            ArrayBound[] bounds = { new ArrayBound { lowerBound = 1, upperBound = 3 }, new ArrayBound { lowerBound = 0, upperBound = 1 } };
+            Assert.Equal(new[] { 2, 1 }, conv.GenerateSubscripts(bounds, 4));
+            Assert.Null(conv.GenerateSubscripts(bounds, 6));
+        }
+    }
+}
