@@ -46,7 +46,14 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
         // global assembly list
         private IList<Assembly> s_AssemblyLoaded = Sybase.PowerBuilder.Debugger.NdbgEngine.DbgProcess.DebugeeAssemblies;
 
-        public SymbolConverter() { }
+        /*
+         * Register the resolve handler that loads the application's dependent
+         * assemblies on demand.
+         */
+        public SymbolConverter()
+        {
+            AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += AppDomainReflectionOnlyAssemblyResolve;
+        }
 
         #region ISymbolConverter methods
         /*

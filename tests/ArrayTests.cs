@@ -3,9 +3,15 @@ using Xunit;
 
 namespace Sybase.PowerBuilder.Debugger.SymbolMapping.Tests
 {
+    [Collection("SampleApp")]
     public class ArrayTests
     {
-        private ISymbolConverter conv = new SymbolConverter();
+        private ISymbolConverter conv;
+
+        public ArrayTests(SampleAppFixture fixture)
+        {
+            conv = fixture.conv;
+        }
 
         [Fact]
         public void IndexerArgTypesFollowRank()
