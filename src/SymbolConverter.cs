@@ -876,8 +876,15 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
             }
         }
 
+        /*
+         * Find the C# name of an instance variable: the inverse of the names
+         * GetInstanceFields gives. Null when T has no such variable.
+         */
         private string FindFieldName(Type T, string psName)
         {
+            foreach (VariableInfo vi in GetInstanceFields(T))
+                if (string.Compare(vi.psName, psName, true) == 0)
+                    return vi.csName;
             return null;
         }
 
