@@ -28,5 +28,15 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping.Tests
             Assert.Equal(new[] { 2, 1 }, conv.GenerateSubscripts(bounds, 4));
             Assert.Null(conv.GenerateSubscripts(bounds, 6));
         }
+
+        [Fact]
+        public void FindsIndexerAndElementTypeGetters()
+        {
+            Type array = conv.GetType("Sybase.PowerBuilder.PBBoundedArray");
+            Assert.Equal("Sybase.PowerBuilder.PBArray.get_Item", conv.GetArrayIndexer(array, 2));
+            Assert.Equal("Sybase.PowerBuilder.PBArray.get_Item", conv.GetArrayIndexer(array, 5));
+            Assert.Null(conv.GetArrayIndexer(conv.GetType("c__s_point"), 2));
+            Assert.Equal("Sybase.PowerBuilder.PBArray.get_ElementType", conv.GetArrayElementTypeGetter(array));
+        }
     }
 }

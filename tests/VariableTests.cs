@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace Sybase.PowerBuilder.Debugger.SymbolMapping.Tests
@@ -16,11 +17,46 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping.Tests
         }
 
         [Fact]
+        public void ListsGlobalVariablesButNotSharedOnes()
+        {
+            VariableInfo[] vars = conv.GetGlobalVars();
+            Assert.Equal(new[] { "gi_scores", "gs_user", "w_main" }, vars.Select(v => v.psName).OrderBy(n => n));
+            Assert.Equal(VariableType.ARRAY, vars.Single(v => v.psName == "gi_scores").varType);
+        }
+
+        [Fact]
+        public void MapsSharedVariableNamesBothWays()
+        {
+            VariableInfo shared = Assert.Single(conv.GetSharedVars());
+            Assert.Equal("si_opened", shared.psName);
+            Assert.Equal("w_main_si_opened", shared.csName);
+            Assert.Equal("si_opened", conv.VariableNameToPS(w_main, "w_main_si_opened", VariableScope.VAR_SCOPE_SHARED));
+            Assert.Equal("w_main_si_opened", conv.VariableNameToCS(w_main, "si_opened", VariableScope.VAR_SCOPE_SHARED));
+            Assert.Null(conv.VariableNameToPS(w_main, "w_other_si_opened", VariableScope.VAR_SCOPE_SHARED));
+        }
+
+        [Fact]
+        public void ListsInstanceVariables()
+        {
+            VariableInfo[] vars = conv.GetInstanceFields(w_main);
+            VariableInfo title = vars.Single(v => v.psName == "title");
+            Assert.Equal(VariableType.PROPERTY, title.varType);
+            Assert.Equal("_title", title.csName);
+            Assert.Equal("Sybase.PowerBuilder.Win.PBwindow.get_Title", title.propGetter);
+            Assert.True(vars.Single(v => v.psName == "maxrows").isConst);
+            Assert.False(vars.Single(v => v.psName == "is_name").isConst);
+            Assert.Equal(VariableType.ARRAY, vars.Single(v => v.psName == "ii_rows").varType);
+            Assert.Contains(vars, v => v.psName == "ii_count");
+            Assert.Empty(conv.GetInstanceFields(conv.GetApplication()));
+        }
+
+        [Fact]
         public void MapsInstanceVariablesToTheirCSharpNames()
         {
             Assert.Equal("MAXROWS", conv.VariableNameToCS(w_main, "maxrows", VariableScope.VAR_SCOPE_FIELD));
             Assert.Equal("is_name", conv.VariableNameToCS(w_main, "is_name", VariableScope.VAR_SCOPE_FIELD));
             Assert.Null(conv.VariableNameToCS(w_main, "is_nothing", VariableScope.VAR_SCOPE_FIELD));
+            Assert.Equal("maxrows", conv.VariableNameToPS(w_main, "MAXROWS", VariableScope.VAR_SCOPE_FIELD));
         }
     }
 }
