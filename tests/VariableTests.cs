@@ -33,6 +33,8 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping.Tests
             Assert.Equal("si_opened", conv.VariableNameToPS(w_main, "w_main_si_opened", VariableScope.VAR_SCOPE_SHARED));
             Assert.Equal("w_main_si_opened", conv.VariableNameToCS(w_main, "si_opened", VariableScope.VAR_SCOPE_SHARED));
             Assert.Null(conv.VariableNameToPS(w_main, "w_other_si_opened", VariableScope.VAR_SCOPE_SHARED));
+            Assert.Null(conv.VariableNameToCS(w_main, "si_closed", VariableScope.VAR_SCOPE_SHARED));
+            Assert.Equal("[si_opened]", conv.VariableNameToPS(w_main, "[si_opened]", VariableScope.VAR_SCOPE_SHARED));
         }
 
         [Fact]
