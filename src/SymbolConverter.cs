@@ -229,7 +229,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     }
                 }
             }
-            PropertyInfo[] pinfos = T.GetProperties(BindingFlags.DeclaredOnly | BindingFlags.Instance);
+            PropertyInfo[] pinfos = T.GetProperties(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             foreach (PropertyInfo pi in pinfos)
             {
                 if (IsGlobalVar(pi))
@@ -270,7 +270,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     }
                 }
             }
-            PropertyInfo[] pinfos = T.GetProperties(BindingFlags.DeclaredOnly | BindingFlags.Instance);
+            PropertyInfo[] pinfos = T.GetProperties(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             foreach (PropertyInfo pi in pinfos)
             {
                 if (IsSharedVar(pi))
@@ -663,9 +663,9 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
         {
             VariableInfo vinfo = new VariableInfo(VariableType.PROPERTY, TypeToPS(pi.PropertyType));
             if (pi.CanRead)
-                vinfo.propGetter = pi.DeclaringType.FullName + "." + pi.GetGetMethod().Name;
+                vinfo.propGetter = pi.DeclaringType.FullName + "." + pi.GetGetMethod(true).Name;
             if (pi.CanWrite)
-                vinfo.propSetter = pi.DeclaringType.FullName + "." + pi.GetSetMethod().Name;
+                vinfo.propSetter = pi.DeclaringType.FullName + "." + pi.GetSetMethod(true).Name;
             vinfo.psName = pi.Name.ToLower();
             // The C# name comes from a non-public backing field "_" + property name found ignoring
             // case, for example "Count" maps to "_count". csName stays unset when there is no such

@@ -20,14 +20,17 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping.Tests
         public void ListsGlobalVariablesButNotSharedOnes()
         {
             VariableInfo[] vars = conv.GetGlobalVars();
-            Assert.Equal(new[] { "gi_scores", "gs_user", "w_main" }, vars.Select(v => v.psName).OrderBy(n => n));
+            Assert.Equal(new[] { "gi_scores", "gl_count", "gs_user", "w_main" }, vars.Select(v => v.psName).OrderBy(n => n));
             Assert.Equal(VariableType.ARRAY, vars.Single(v => v.psName == "gi_scores").varType);
+            Assert.Equal("_gl_count", vars.Single(v => v.psName == "gl_count").csName);
         }
 
         [Fact]
         public void MapsSharedVariableNamesBothWays()
         {
-            VariableInfo shared = Assert.Single(conv.GetSharedVars());
+            VariableInfo[] vars = conv.GetSharedVars();
+            Assert.Equal(VariableType.PROPERTY, vars.Single(v => v.psName == "w_main_si_mode").varType);
+            VariableInfo shared = vars.Single(v => v.varType != VariableType.PROPERTY);
             Assert.Equal("si_opened", shared.psName);
             Assert.Equal("w_main_si_opened", shared.csName);
             Assert.Equal("si_opened", conv.VariableNameToPS(w_main, "w_main_si_opened", VariableScope.VAR_SCOPE_SHARED));
@@ -49,7 +52,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping.Tests
             Assert.False(vars.Single(v => v.psName == "is_name").isConst);
             Assert.Equal(VariableType.ARRAY, vars.Single(v => v.psName == "ii_rows").varType);
             Assert.Contains(vars, v => v.psName == "ii_count");
-            Assert.Empty(conv.GetInstanceFields(conv.GetApplication()));
+            Assert.Equal(new[] { "_gl_count", "_w_main_si_mode" }, conv.GetInstanceFields(conv.GetApplication()).Select(v => v.psName).OrderBy(n => n));
         }
 
         [Fact]

@@ -15,6 +15,13 @@ public class c__sample : PBApplication
     public c__w_main w_main;
     [PBVariable(1, "si_opened")]
     public PBint w_main_si_opened;
+    // global and shared variables declared as properties over "_" + name fields
+    private PBint _gl_count;
+    [PBVariable(0, "gl_count")]
+    public PBint gl_count { get { return _gl_count; } set { _gl_count = value; } }
+    private PBint _w_main_si_mode;
+    [PBVariable(1, "si_mode")]
+    private PBint w_main_si_mode { get { return _w_main_si_mode; } set { _w_main_si_mode = value; } }
 }
 
 public class c__w_main : PBwindow
