@@ -354,13 +354,13 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     mthdOrders["Rank"] = prop.DeclaringType.FullName + "." + prop.GetGetMethod().Name;
                 MethodInfo mi = T.GetMethod("GetSize", BindingFlags.Instance | BindingFlags.Public);
                 if (mi != null)
-                    mthdOrders["GetSize"] = prop.DeclaringType.FullName + "." + mi.Name;
+                    mthdOrders["GetSize"] = mi.DeclaringType.FullName + "." + mi.Name;
                 mi = T.GetMethod("GetLowerBound", BindingFlags.Instance | BindingFlags.Public);
                 if (mi != null)
-                    mthdOrders["GetLowerBound"] = prop.DeclaringType.FullName + "." + mi.Name;
+                    mthdOrders["GetLowerBound"] = mi.DeclaringType.FullName + "." + mi.Name;
                 mi = T.GetMethod("GetUpperBound", BindingFlags.Instance | BindingFlags.Public);
                 if (mi != null)
-                    mthdOrders["GetUpperBound"] = prop.DeclaringType.FullName + "." + mi.Name;
+                    mthdOrders["GetUpperBound"] = mi.DeclaringType.FullName + "." + mi.Name;
                 if (mthdOrders.ContainsKey("Rank"))
                     tinfo.rankGetter = mthdOrders["Rank"];
                 if (mthdOrders.ContainsKey("GetSize"))
