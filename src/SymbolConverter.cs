@@ -36,7 +36,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
         private const string strGlobalFunc = "Sybase.PowerBuilder.PBSystemFunctions";
         private const string strGlobalFuncWin = "Sybase.PowerBuilder.Win.PBSystemFunctions";
         private const string strGlobalFuncWeb = "Sybase.PowerBuilder.Web.PBSystemFunctions";
-        private Type d_applType;
+        private Type _applicationType;
         private string _applicationAssemblyPath;
         // helper function to get the MS Framework root system directory
         [DllImport("Kernel32.dll", CharSet = CharSet.Auto)]
@@ -44,7 +44,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
             int size);
 
         // global assembly list
-        private IList<Assembly> s_AssemblyLoaded = Sybase.PowerBuilder.Debugger.NdbgEngine.DbgProcess.DebugeeAssemblies;
+        private IList<Assembly> _loadedAssemblies = Sybase.PowerBuilder.Debugger.NdbgEngine.DbgProcess.DebugeeAssemblies;
 
         /*
          * Register the resolve handler that loads the application's dependent
@@ -68,18 +68,18 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
             // load application name
             Type cls = ReflectionOnlyGetType(csCustomerAppName);
             if (cls == null) return false;
-            Type prootType = ReflectionOnlyGetType("Sybase.PowerBuilder.PBApplication");
-            if (prootType == null) return false;
+            Type applicationBaseType = ReflectionOnlyGetType("Sybase.PowerBuilder.PBApplication");
+            if (applicationBaseType == null) return false;
             // The class must derive from PBApplication, and PBApplication itself is rejected. On
             // failure the previous application type is kept.
-            if (!cls.IsSubclassOf(prootType)) return false;
-            d_applType = cls;
+            if (!cls.IsSubclassOf(applicationBaseType)) return false;
+            _applicationType = cls;
             return true;
         }
 
         public Type GetApplication()
         {
-            return d_applType;
+            return _applicationType;
         }
 
         public Type GetType(string csType)
@@ -348,27 +348,27 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
             {
                 tinfo = new PSTypeInfo(null);
                 tinfo.isPSArray = true;
-                Dictionary<string, string> mthdOrders = new Dictionary<string, string>();
+                Dictionary<string, string> getterNames = new Dictionary<string, string>();
                 PropertyInfo prop = T.GetProperty("Rank", BindingFlags.Instance | BindingFlags.Public);
                 if (prop != null) // has the method
-                    mthdOrders["Rank"] = prop.DeclaringType.FullName + "." + prop.GetGetMethod().Name;
+                    getterNames["Rank"] = prop.DeclaringType.FullName + "." + prop.GetGetMethod().Name;
                 MethodInfo mi = T.GetMethod("GetSize", BindingFlags.Instance | BindingFlags.Public);
                 if (mi != null)
-                    mthdOrders["GetSize"] = mi.DeclaringType.FullName + "." + mi.Name;
+                    getterNames["GetSize"] = mi.DeclaringType.FullName + "." + mi.Name;
                 mi = T.GetMethod("GetLowerBound", BindingFlags.Instance | BindingFlags.Public);
                 if (mi != null)
-                    mthdOrders["GetLowerBound"] = mi.DeclaringType.FullName + "." + mi.Name;
+                    getterNames["GetLowerBound"] = mi.DeclaringType.FullName + "." + mi.Name;
                 mi = T.GetMethod("GetUpperBound", BindingFlags.Instance | BindingFlags.Public);
                 if (mi != null)
-                    mthdOrders["GetUpperBound"] = mi.DeclaringType.FullName + "." + mi.Name;
-                if (mthdOrders.ContainsKey("Rank"))
-                    tinfo.rankGetter = mthdOrders["Rank"];
-                if (mthdOrders.ContainsKey("GetSize"))
-                    tinfo.sizeGetter = mthdOrders["GetSize"];
-                if (mthdOrders.ContainsKey("GetLowerBound"))
-                    tinfo.lowerBoundGetter = mthdOrders["GetLowerBound"];
-                if (mthdOrders.ContainsKey("GetUpperBound"))
-                    tinfo.upperBoundGetter = mthdOrders["GetUpperBound"];
+                    getterNames["GetUpperBound"] = mi.DeclaringType.FullName + "." + mi.Name;
+                if (getterNames.ContainsKey("Rank"))
+                    tinfo.rankGetter = getterNames["Rank"];
+                if (getterNames.ContainsKey("GetSize"))
+                    tinfo.sizeGetter = getterNames["GetSize"];
+                if (getterNames.ContainsKey("GetLowerBound"))
+                    tinfo.lowerBoundGetter = getterNames["GetLowerBound"];
+                if (getterNames.ContainsKey("GetUpperBound"))
+                    tinfo.upperBoundGetter = getterNames["GetUpperBound"];
                 return tinfo;
             }
             else if (ReflectionOnlyHasAttribute(T, strPBSystemAttribute) || T.GetInterface(strIPBPrimitive) != null)
@@ -720,7 +720,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
             }
             Assembly assembly = Assembly.ReflectionOnlyLoadFrom(assemblyPath);
             if (assembly != null)
-                s_AssemblyLoaded.Add(assembly);
+                _loadedAssemblies.Add(assembly);
 
             return assembly;
         }
@@ -731,7 +731,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
         private Type ReflectionOnlyGetType(string typeName)
         {
             // The first assembly in list order that defines the name wins.
-            foreach (Assembly asmb in s_AssemblyLoaded)
+            foreach (Assembly asmb in _loadedAssemblies)
             {
                 Type t = asmb.GetType(typeName);
                 if (t != null) return t;
@@ -741,7 +741,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
             // fix that.
             if (typeName.IndexOf('.') >= 0)
                 typeName = typeName.Replace('.', '+');
-            foreach (Assembly asmb in s_AssemblyLoaded)
+            foreach (Assembly asmb in _loadedAssemblies)
             {
                 Type t = asmb.GetType(typeName);
                 if (t != null) return t;
@@ -755,7 +755,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
          */
         private Type ReflectionOnlyGetTypeIgnoreCase(string typeName)
         {
-            foreach (Assembly asmb in s_AssemblyLoaded)
+            foreach (Assembly asmb in _loadedAssemblies)
             {
                 Type t = asmb.GetType(typeName, false, true);
                 if (t != null) return t;
@@ -890,7 +890,7 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
 
         private string GetPropertyNameForValue(Type T, bool IsGetter)
         {
-            string porder = null;
+            string accessorName = null;
             if (T.GetInterface(strIPBPrimitive) != null || T.GetInterface(strIPBEnum) != null)
             {
                 // Value must be declared on T itself, and the name is built from T.FullName.
@@ -900,18 +900,18 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     if (IsGetter)
                     {
                         if (prop.CanRead)
-                            porder = T.FullName + "." + prop.GetGetMethod().Name;
+                            accessorName = T.FullName + "." + prop.GetGetMethod().Name;
                     }
                     else if (prop.CanWrite)
-                        porder = T.FullName + "." + prop.GetSetMethod().Name;
+                        accessorName = T.FullName + "." + prop.GetSetMethod().Name;
                 }
             }
-            return porder;
+            return accessorName;
         }
 
         private string GetPropertyNameForNull(Type T, bool IsGetter)
         {
-            string porder = null;
+            string accessorName = null;
             if (T.GetInterface(strIPBPrimitive) != null || T.GetInterface(strIPBEnum) != null)
             {
                 PropertyInfo prop = T.GetProperty("Null", BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public);
@@ -920,10 +920,10 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     if (IsGetter)
                     {
                         if (prop.CanRead)
-                            porder = T.FullName + "." + prop.GetGetMethod().Name;
+                            accessorName = T.FullName + "." + prop.GetGetMethod().Name;
                     }
                     else if (prop.CanWrite)
-                        porder = T.FullName + "." + prop.GetSetMethod().Name;
+                        accessorName = T.FullName + "." + prop.GetSetMethod().Name;
                 }
             }
             else
@@ -936,13 +936,13 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     if (IsGetter)
                     {
                         if (prop.CanRead)
-                            porder = prop.DeclaringType.FullName + "." + prop.GetGetMethod().Name;
+                            accessorName = prop.DeclaringType.FullName + "." + prop.GetGetMethod().Name;
                     }
                     else if (prop.CanWrite)
-                        porder = prop.DeclaringType.FullName + "." + prop.GetSetMethod().Name;
+                        accessorName = prop.DeclaringType.FullName + "." + prop.GetSetMethod().Name;
                 }
             }
-            return porder;
+            return accessorName;
         }
         private string GetPSTypeName(Type T)
         {
