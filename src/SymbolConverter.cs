@@ -10,12 +10,12 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
 {
     /*
      * This implementation of ISymbolConverter is to convert PowerScript
-     * symbols to NetLibsharp symbols. PowerScript symbols are PowerScript
+     * symbols to C# symbols. PowerScript symbols are PowerScript
      * object names (e.g. methods, events, object variables, global variables,
-     * instance variables) and PowerScript data types. NetLibsharp symbols
+     * instance variables) and PowerScript data types. C# symbols
      * are associated property names, field names, type names, etc. The
      * conversion is based on the natural mapping between the PowerScript
-     * symbols and NetLibsharp symbols.
+     * symbols and C# symbols.
      *
      * This implementation could be used to convert Win Appl, Web Appl and
      * Web Service assemblies.
