@@ -93,7 +93,6 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
         public VariableInfo[] GetInstanceFields(Type T)
         {
             List<VariableInfo> vlist = new List<VariableInfo>();
-            int idx = 0;
             Type typPBArray = ReflectionOnlyGetType(strPBArray);
             PropertyInfo[] pinfos = T.GetProperties(BindingFlags.Instance | BindingFlags.Public);
             bool toAdd;
@@ -133,7 +132,6 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                 if (toAdd && !IsGlobalVar(pi) && !IsSharedVar(pi))
                 {
                     vlist.Add(CreatePropertyInfo(pi, VariableScope.VAR_SCOPE_FIELD));
-                    idx++;
                 }
             }
             FieldInfo[] fis;
@@ -143,21 +141,21 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
             while (typ != null && !ReflectionOnlyHasAttribute(typ, strPBSystemAttribute))
             {
                 fis = typ.GetFields(BindingFlags.Static | BindingFlags.Public);
-                AddPBField2List(vlist, ref idx, typPBArray, fis);
+                AddPBField2List(vlist, typPBArray, fis);
                 typ = typ.BaseType;
             }
             // Order matters. Properties were added first, and AddPBField2List skips names already
             // present ignoring case, so a property hides a same-named field, and earlier field
             // groups hide later ones.
             fis = T.GetFields(BindingFlags.Instance | BindingFlags.Public);
-            AddPBField2List(vlist, ref idx, typPBArray, fis);
+            AddPBField2List(vlist, typPBArray, fis);
             fis = T.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-            AddPBField2List(vlist, ref idx, typPBArray, fis);
+            AddPBField2List(vlist, typPBArray, fis);
 
             return vlist.ToArray();
         }
 
-        private void AddPBField2List(List<VariableInfo> VarList, ref int count, Type typPBArray, FieldInfo[] fis)
+        private void AddPBField2List(List<VariableInfo> VarList, Type typPBArray, FieldInfo[] fis)
         {
             bool found;
             foreach (FieldInfo fi in fis)
@@ -184,12 +182,10 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     if (fi.FieldType.IsSubclassOf(typPBArray))
                     {
                         VarList.Add(CreateArrayInfo(fi, VariableScope.VAR_SCOPE_FIELD));
-                        count++;
                     }
                     else
                     {
                         VarList.Add(CreateFieldInfo(fi, VariableScope.VAR_SCOPE_FIELD));
-                        count++;
                     }
                 }
             }
@@ -207,7 +203,6 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
             // Returns null, not an empty array, when no application type has been set.
             if (T == null) return null;
             List<VariableInfo> vlist = new List<VariableInfo>();
-            int idx = 0;
             Type typPBArray = ReflectionOnlyGetType(strPBArray);
 
             // Global variables may be static or instance fields of any visibility, but must be
@@ -220,12 +215,10 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     if (fi.FieldType.IsSubclassOf(typPBArray))
                     {
                         vlist.Add(CreateArrayInfo(fi, VariableScope.VAR_SCOPE_GLOBAL));
-                        idx++;
                     }
                     else
                     {
                         vlist.Add(CreateFieldInfo(fi, VariableScope.VAR_SCOPE_GLOBAL));
-                        idx++;
                     }
                 }
             }
@@ -235,7 +228,6 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                 if (IsGlobalVar(pi))
                 {
                     vlist.Add(CreatePropertyInfo(pi, VariableScope.VAR_SCOPE_GLOBAL));
-                    idx++;
                 }
             }
             return vlist.ToArray();
@@ -249,7 +241,6 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
             Type T = GetApplication();
             if (T == null) return null;
             List<VariableInfo> vlist = new List<VariableInfo>();
-            int idx = 0;
             Type typPBArray = ReflectionOnlyGetType(strPBArray);
 
             // Only instance fields are scanned for shared variables.
@@ -261,12 +252,10 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     if (fi.FieldType.IsSubclassOf(typPBArray))
                     {
                         vlist.Add(CreateArrayInfo(fi, VariableScope.VAR_SCOPE_SHARED));
-                        idx++;
                     }
                     else
                     {
                         vlist.Add(CreateFieldInfo(fi, VariableScope.VAR_SCOPE_SHARED));
-                        idx++;
                     }
                 }
             }
@@ -276,7 +265,6 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                 if (IsSharedVar(pi))
                 {
                     vlist.Add(CreatePropertyInfo(pi, VariableScope.VAR_SCOPE_SHARED));
-                    idx++;
                 }
             }
 
@@ -582,28 +570,27 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
         public MethodInfo[] GetMethods(Type classT, string funcName, int argNums)
         {
             List<MethodInfo> mthdList = new List<MethodInfo>();
-            int count = 0;
             if (classT != null)
             {
                 // PBFunction_Object subclasses are searched for static methods only. Every other
                 // class is searched for instance methods only.
                 if (classT.IsSubclassOf(ReflectionOnlyGetType(strPBFunction_Object)))
-                    count += GetMethodList(classT, funcName, argNums, mthdList, true);
+                    GetMethodList(classT, funcName, argNums, mthdList, true);
                 else
-                    count += GetMethodList(classT, funcName, argNums, mthdList, false);
+                    GetMethodList(classT, funcName, argNums, mthdList, false);
             }
             else
             {
                 // global levels
                 classT = ReflectionOnlyGetType(strGlobalFunc);
                 if (classT != null)
-                    count += GetMethodList(classT, funcName, argNums, mthdList, true);
+                    GetMethodList(classT, funcName, argNums, mthdList, true);
                 classT = ReflectionOnlyGetType(strGlobalFuncWin);
                 if (classT != null)
-                    count += GetMethodList(classT, funcName, argNums, mthdList, true);
+                    GetMethodList(classT, funcName, argNums, mthdList, true);
                 classT = ReflectionOnlyGetType(strGlobalFuncWeb);
                 if (classT != null)
-                    count += GetMethodList(classT, funcName, argNums, mthdList, true);
+                    GetMethodList(classT, funcName, argNums, mthdList, true);
             }
             return mthdList.ToArray();
         }
@@ -979,9 +966,8 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
         /// <summary>
         /// get globl or instance methods satisfying conditions
         /// </summary>
-        private int GetMethodList(Type T, string funcName, int argNums, List<MethodInfo> mthdList, bool isGlobal)
+        private void GetMethodList(Type T, string funcName, int argNums, List<MethodInfo> mthdList, bool isGlobal)
         {
-            int count = 0;
             MethodInfo[] mthds = T.GetMethods(BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             foreach (MethodInfo mthd in mthds)
             {
@@ -1004,7 +990,6 @@ namespace Sybase.PowerBuilder.Debugger.SymbolMapping
                     continue;
                 mthdList.Add(mthd);
             }
-            return count;
         }
         #endregion private methods
     }
